@@ -473,12 +473,12 @@ namespace JalleTia.Manifold.Model
         }
 
         /// <summary>
-        /// Determine a and b such that x[dirl] = a * x[dirk] + b
+        /// Determine a and b such that x[dirk] = a * x[dirl] + b
         /// Returns true if a exists
         /// </summary>
         internal bool GetEquation(out double a, out double b, int dirk, int dirl)
         {
-            a = this[1][dirk] - this[0][dirk];
+            a = this[1][dirl] - this[0][dirl];
             if (Math.Abs(a) < Utils.epsilon)
             {
                 b = this[0][dirl];
@@ -486,7 +486,7 @@ namespace JalleTia.Manifold.Model
             }
             else
             {
-                a = (this[1][dirl] - this[0][dirl]) / a;
+                a = (this[1][dirk] - this[0][dirk]) / a;
                 b = -this[0][dirl] * a + this[0][dirk];
                 return true;
             }
@@ -494,7 +494,7 @@ namespace JalleTia.Manifold.Model
         /// <summary>
         /// Finds the intersection in the 2D projection that drops ignoreDir. Returns null when both
         /// lines are near-parallel, when neither has a slope, or when the hit lies outside either
-        /// segment. The lower bound is exclusive on every check.
+        /// segment. Every bound allows Utils.precision of slack at both ends.
         /// </summary>
         internal Vector? Cross(Line line, int ignoreDir)
         {
@@ -536,10 +536,10 @@ namespace JalleTia.Manifold.Model
                 return null;
             }
             // Check bounds
-            if((cross[dims.Item1] <= Math.Min(_v1[dims.Item1], _v2[dims.Item1]) || cross[dims.Item1] > Math.Max(_v1[dims.Item1], _v2[dims.Item1])) ||
-                (cross[dims.Item2] <= Math.Min(_v1[dims.Item2], _v2[dims.Item2]) || cross[dims.Item2] > Math.Max(_v1[dims.Item2], _v2[dims.Item2])) ||
-                ( cross[dims.Item1] <= Math.Min(line._v1[dims.Item1], line._v2[dims.Item1]) || cross[dims.Item1] > Math.Max(line._v1[dims.Item1], line._v2[dims.Item1])) ||
-                (cross[dims.Item2] <= Math.Min(line._v1[dims.Item2], line._v2[dims.Item2]) || cross[dims.Item2] > Math.Max(line._v1[dims.Item2], line._v2[dims.Item2])))
+            if((cross[dims.Item1] < Math.Min(_v1[dims.Item1], _v2[dims.Item1]) - Utils.precision || cross[dims.Item1] > Math.Max(_v1[dims.Item1], _v2[dims.Item1]) + Utils.precision) ||
+                (cross[dims.Item2] < Math.Min(_v1[dims.Item2], _v2[dims.Item2]) - Utils.precision || cross[dims.Item2] > Math.Max(_v1[dims.Item2], _v2[dims.Item2]) + Utils.precision) ||
+                ( cross[dims.Item1] < Math.Min(line._v1[dims.Item1], line._v2[dims.Item1]) - Utils.precision || cross[dims.Item1] > Math.Max(line._v1[dims.Item1], line._v2[dims.Item1]) + Utils.precision) ||
+                (cross[dims.Item2] < Math.Min(line._v1[dims.Item2], line._v2[dims.Item2]) - Utils.precision || cross[dims.Item2] > Math.Max(line._v1[dims.Item2], line._v2[dims.Item2]) + Utils.precision))
             {
                 return null;
             }
