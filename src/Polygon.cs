@@ -519,6 +519,7 @@ namespace JalleTia.Manifold.Model
          if (GetPlane(out double x, out double y, out double z, out d))
          {
             normal = new Vector(x, y, z).Normalized;
+            d /= new Vector(x, y, z).Size;
             return !normal.IsZero;
          }
          normal = default;
