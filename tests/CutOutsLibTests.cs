@@ -40,12 +40,6 @@ public class CutOutsLibTests
         }
     }
 
-    static void SlantedHole()
-    {
-        Cube();
-        Assert.True(AddPolygon(new double[] { 3, 7, 7, 3 }, new double[] { -1, -1, -1, -1 }, new double[] { 3, 3, 7, 7 }, 4, V(2, 8, 1)));
-    }
-
     static List<CutOutsLib.RLine> Read(int count, Func<int, CutOutsLib.RLine> line)
         => Enumerable.Range(0, count).Select(line).ToList();
 
@@ -167,7 +161,8 @@ public class CutOutsLibTests
     [Fact]
     public void SlantedHoleIsSeenOnlyThroughItsWindow()
     {
-        SlantedHole();
+        Cube();
+        Assert.True(AddPolygon(new double[] { 3, 7, 7, 3 }, new double[] { -1, -1, -1, -1 }, new double[] { 3, 3, 7, 7 }, 4, V(2, 8, 1)));
         var view = Read(CutOutsLib.LinesViewInit(1, true), CutOutsLib.LineView);
         Assert.Equal(11, view.Count);
         Has(view, V(5, 0, 4), V(7.25, 0, 4));
