@@ -119,9 +119,9 @@ namespace JalleTia.Manifold.Model
 
             if (!minI.Equals(-1))
             {
-               // The duplicated closing vertex is dropped first, so cp wraps through GetIndex
-               // without repeating the start point.
-               cp._vs.RemoveAt(0);
+               // The duplicated closing vertex is dropped from the end, so minJ still names the
+               // nearest vertex and cp wraps through GetIndex without repeating the start point.
+               cp._vs.RemoveAt(cp.Count - 1);
                crossPolygons.Remove(cp);
                Polygon left = new Polygon();
                for (int i = 0; i <= minI; i++)

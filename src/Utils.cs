@@ -50,7 +50,7 @@ namespace JalleTia.Manifold.Model
         }
         public static bool IsOdd(int value)
         {
-            return value % 2 == 1;
+            return value % 2 != 0;
         }
     }
 }

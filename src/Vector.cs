@@ -36,7 +36,8 @@ namespace JalleTia.Manifold.Model
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Equals allows 0.001 per axis, so only one shared code keeps equal vectors together.
+            return 0;
         }
 
         public override bool Equals(object obj)

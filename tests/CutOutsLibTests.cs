@@ -77,10 +77,21 @@ public class CutOutsLibTests
     }
 
     [Fact]
-    public void BlockCutOutGivesNineFaces()
+    public void BlockCutOutGivesItsFaces()
     {
         CornerCut();
         Assert.Equal(9, CutOutsLib.Polygon3DInit());
+
+        // A through hole: the top and bottom faces walk the outline (40) and the hole (16), joined
+        // by the shortest bridge (3), there and back.
+        Cube();
+        CutOutsLib.AddCutOutBlock(V(3, 3, -1), V(7, 7, 11));
+        var caps = Enumerable.Range(0, CutOutsLib.Polygon3DInit())
+            .Select(i => Enumerable.Range(0, CutOutsLib.Polygon3DPointCount(i)).Select(j => CutOutsLib.Polygon3D(i, j)).ToList())
+            .Where(f => f.All(p => p._z == f[0]._z)).ToList();
+        Assert.Equal(2, caps.Count);
+        foreach (var f in caps)
+            Assert.Equal(62, f.Select((p, j) => (p - f[(j + 1) % f.Count]).Size).Sum(), 6);
     }
 
     [Fact]
