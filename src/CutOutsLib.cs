@@ -302,7 +302,7 @@ namespace JalleTia.Manifold.Model
                     var pos = poly.GetPointInside();
                     if (pos != null)
                     {
-                        if (GetStructure(false).Contains(0.001 * normal + pos.Value))
+                        if (GetStructure(false).Contains(Utils.precision * normal + pos.Value))
                             return new RNormal { normal = -normal, d = -d };
 
                         return new RNormal { normal = normal, d = d };

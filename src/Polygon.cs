@@ -75,9 +75,9 @@ namespace JalleTia.Manifold.Model
          // still being enumerated.
          foreach (Polygon crossLine in crossPolygons)
             // Split at [0]
-            if (_vs.FindIndex(v => (v - crossLine[0]).Size < 0.001) is int dindex && !dindex.Equals(-1))
+            if (_vs.FindIndex(v => (v - crossLine[0]).Size < Utils.precision) is int dindex && !dindex.Equals(-1))
                // From [0] to [last]
-               if (_vs.FindIndex(v => (v - crossLine[crossLine.Count - 1]).Size < 0.001) is int index &&
+               if (_vs.FindIndex(v => (v - crossLine[crossLine.Count - 1]).Size < Utils.precision) is int index &&
                    !index.Equals(-1) && !dindex.Equals(index))
                {
                   crossPolygons.Remove(crossLine);
@@ -315,7 +315,7 @@ namespace JalleTia.Manifold.Model
                         maxI = i;
                      }
                   }
-                  if (max - min < 0.0001)
+                  if (max - min < Utils.epsilon)
                      return others.Item1;
 
                   Line l = new Line(_vs[minI], _vs[maxI]);
@@ -387,7 +387,7 @@ namespace JalleTia.Manifold.Model
          };
          // When the plane is almost parallel to axis dir, no single coordinate can be found, so
          // the method returns false.
-         if (Math.Abs(size) < 0.0001)
+         if (Math.Abs(size) < Utils.epsilon)
          {
             coordinate = 0;
             return false;
@@ -430,7 +430,7 @@ namespace JalleTia.Manifold.Model
                                  _vs[aboveI][others.Item2],
                                  out double extra);
                double distance = Math.Abs(_vs[i][others.Item2] - extra);
-               if (distance > checkD && distance > 0.001)
+               if (distance > checkD && distance > Utils.precision)
                {
                   checkI = i;
                   checkD = distance;
@@ -507,8 +507,8 @@ namespace JalleTia.Manifold.Model
                return false;
 
             // The two points sit 0.001 on either side of the plane, along the unit normal.
-            pos1 = 0.001 * unit + check.Value;
-            pos2 = -0.001 * unit + check.Value;
+            pos1 = Utils.precision * unit + check.Value;
+            pos2 = -Utils.precision * unit + check.Value;
             return true;
          }
          return false;

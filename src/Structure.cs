@@ -163,8 +163,8 @@ namespace JalleTia.Manifold.Model
 		{
 			// A block of this size stands in for unbounded space on the other two axes, so
 			// geometry beyond it is never cut away.
-			Vector min = new Vector(-9.999999999e+09, -9.999999999e+09, -9.999999999e+09);
-			Vector max = new Vector(9.999999999e+09, 9.999999999e+09, 9.999999999e+09);
+			Vector min = new Vector(-Utils.large, -Utils.large, -Utils.large);
+			Vector max = new Vector(Utils.large, Utils.large, Utils.large);
 			// Subtracting the block removes everything on one side of value along dir, leaving the
 			// section seen from the direction given by pos.
 			if (pos)
@@ -200,7 +200,7 @@ namespace JalleTia.Manifold.Model
 					// Faces within 0.001 of the group's first face count as one layer. Each layer
 					// first lets RemoveFrom strip lines already collected and only then adds its
 					// own edges, so faces in one layer never remove each other's edges.
-					if (Math.Abs(coo - coordinates[j].Item2) > 0.001)
+					if (Math.Abs(coo - coordinates[j].Item2) > Utils.precision)
 					{
 						endGroup = j;
 						break;
@@ -266,10 +266,10 @@ namespace JalleTia.Manifold.Model
 					var fus = fusionEqs[j];
 					// Plane coefficients match within 0.0001. A face merges with at most one
 					// earlier face, and the merged result is re-added at the end.
-					if (Math.Abs(eq.Item2 - fus.Item2) < 0.0001
-						&& Math.Abs(eq.Item3 - fus.Item3) < 0.0001
-						&& Math.Abs(eq.Item4 - fus.Item4) < 0.0001
-						&& Math.Abs(eq.Item5 - fus.Item5) < 0.0001)
+					if (Math.Abs(eq.Item2 - fus.Item2) < Utils.epsilon
+						&& Math.Abs(eq.Item3 - fus.Item3) < Utils.epsilon
+						&& Math.Abs(eq.Item4 - fus.Item4) < Utils.epsilon
+						&& Math.Abs(eq.Item5 - fus.Item5) < Utils.epsilon)
 					{
 						var removedLines1 = Line.RemoveLines(eq.Item1.GetLines(false), fus.Item1.GetLines(false), out bool sameFlat1);
 						if (sameFlat1)

@@ -43,7 +43,7 @@ namespace JalleTia.Manifold.Model
         public override bool Equals(object obj)
         {
             Vector v = (Vector)obj;
-            return Math.Abs(v._x - this._x) < .001 && Math.Abs(v._y - this._y) < .001 && Math.Abs(v._z - this._z) < .001;
+            return Math.Abs(v._x - this._x) < Utils.precision && Math.Abs(v._y - this._y) < Utils.precision && Math.Abs(v._z - this._z) < Utils.precision;
         }
 
         public double this[int i]
@@ -152,12 +152,12 @@ namespace JalleTia.Manifold.Model
             get
             {
                 // Below 0.0001 this returns zero rather than dividing by a tiny length.
-                if (Size < .0001) return new Vector(0, 0, 0);
+                if (Size < Utils.epsilon) return new Vector(0, 0, 0);
                 else return this / Size;
             }
         }
 
-        public bool IsZero { get { return Math.Abs(_x) < .0001 && Math.Abs(_y) < .0001 && Math.Abs(_z) < .0001; } }
+        public bool IsZero { get { return Math.Abs(_x) < Utils.epsilon && Math.Abs(_y) < Utils.epsilon && Math.Abs(_z) < Utils.epsilon; } }
 
         internal double Dot(Vector d)
         {
