@@ -75,25 +75,25 @@ namespace JalleTia.Manifold.Model
          // still being enumerated.
          foreach (Polygon crossLine in crossPolygons)
             // Split at [0]
-            if (_vs.FindIndex(v => (v - crossLine[0]).Size < Utils.precision) is int dindex && !dindex.Equals(-1))
+            if (_vs.FindIndex(v => (v - crossLine[0]).Size < Utils.precision) is int startIndex && !startIndex.Equals(-1))
                // From [0] to [last]
-               if (_vs.FindIndex(v => (v - crossLine[crossLine.Count - 1]).Size < Utils.precision) is int index &&
-                   !index.Equals(-1) && !dindex.Equals(index))
+               if (_vs.FindIndex(v => (v - crossLine[crossLine.Count - 1]).Size < Utils.precision) is int endIndex &&
+                   !endIndex.Equals(-1) && !startIndex.Equals(endIndex))
                {
                   crossPolygons.Remove(crossLine);
                   List<Polygon> result = new List<Polygon>();
-                  Polygon middle = new Polygon();
-                  middle._vs.AddRange(crossLine._vs);
+                  Polygon half = new Polygon();
+                  half._vs.AddRange(crossLine._vs);
                   // The first half walks backward from the last end to the first end; the second
                   // half walks forward. The two walks share the cut line as their common edge.
-                  for (int i = index - 1; GetIndex(i) != dindex; i--)
-                     middle._vs.Add(_vs[GetIndex(i)]);
-                  result.AddRange(middle.CutByPolygons(crossPolygons));
-                  middle = new Polygon();
-                  middle._vs.AddRange(crossLine._vs);
-                  for (int i = index + 1; GetIndex(i) != dindex; i++)
-                     middle._vs.Add(_vs[GetIndex(i)]);
-                  result.AddRange(middle.CutByPolygons(crossPolygons));
+                  for (int i = endIndex - 1; GetIndex(i) != startIndex; i--)
+                     half._vs.Add(_vs[GetIndex(i)]);
+                  result.AddRange(half.CutByPolygons(crossPolygons));
+                  half = new Polygon();
+                  half._vs.AddRange(crossLine._vs);
+                  for (int i = endIndex + 1; GetIndex(i) != startIndex; i++)
+                     half._vs.Add(_vs[GetIndex(i)]);
+                  result.AddRange(half.CutByPolygons(crossPolygons));
                   return result;
                }
 
@@ -271,12 +271,12 @@ namespace JalleTia.Manifold.Model
             // Walks backward so that inserting a crossing point at i leaves the indices still to
             // be visited unchanged. This mutates _vs: each crossing that is not already a vertex
             // becomes a new vertex.
-            Vector? next = new Line(_vs[GetIndex(i - 1)], _vs[i]).CrossWithPlane(a, b, c, d, out bool onVertex);
-            if (next != null)
+            Vector? cross = new Line(_vs[GetIndex(i - 1)], _vs[i]).CrossWithPlane(a, b, c, d, out bool onVertex);
+            if (cross != null)
             {
                if (!onVertex)
-                  _vs.Insert(i, next.Value);
-               crossPoints.Add(next.Value);
+                  _vs.Insert(i, cross.Value);
+               crossPoints.Add(cross.Value);
             }
          }
          return crossPoints;

@@ -110,7 +110,7 @@ namespace JalleTia.Manifold.Model
 			}
 			// A cut that yields fewer than two pieces leaves the face whole, so such faces fall
 			// through to the unsplit branches below.
-			List<Tuple<Polygon, List<Polygon>>> newPolygonsPerPolygons = newLinesPerPolygons.Select((tu) => { return new Tuple<Polygon, List<Polygon>>(tu.Item1, tu.Item1.CutByLines(tu.Item2)); }).Where((ppp) => { return ppp.Item2.Count >= 2; }).ToList();
+			List<Tuple<Polygon, List<Polygon>>> newPolygonsPerPolygons = newLinesPerPolygons.Select((tu) => { return new Tuple<Polygon, List<Polygon>>(tu.Item1, tu.Item1.CutByLines(tu.Item2)); }).Where((tu) => { return tu.Item2.Count >= 2; }).ToList();
 
 			List<Polygon> newPolygons = new List<Polygon>();
 			// Own faces are kept only where they lie outside the subtracted body; faces of the
@@ -151,9 +151,9 @@ namespace JalleTia.Manifold.Model
 			// Parity test: counts the faces for which InFront is true, and an odd count means pos
 			// is inside. A point lying exactly on a face depends on how InFront treats that case.
 			int count = 0;
-			foreach (var line in _polygons)
+			foreach (var polygon in _polygons)
 			{
-				if (line.InFront(pos))
+				if (polygon.InFront(pos))
 					count++;
 			}
 			return Utils.IsOdd(count);
@@ -241,9 +241,9 @@ namespace JalleTia.Manifold.Model
 		internal Structure Copy()
 		{
 			Structure s = new Structure();
-			foreach (var line in _polygons)
+			foreach (var polygon in _polygons)
 			{
-				s._polygons.Add(line.Copy());
+				s._polygons.Add(polygon.Copy());
 			}
 			return s;
 		}
@@ -275,9 +275,9 @@ namespace JalleTia.Manifold.Model
 						if (sameFlat1)
 						{
 							var removedLines2 = Line.RemoveLines(fus.Item1.GetLines(false), eq.Item1.GetLines(false), out bool sameFlat2);
-							var poligons = Polygon.ToPolygons(removedLines1.Concat(removedLines2).ToList());
+							var polygons = Polygon.ToPolygons(removedLines1.Concat(removedLines2).ToList());
 							fusionEqs.RemoveAt(j);
-							foreach (var p in poligons)
+							foreach (var p in polygons)
 							{
 								fusionEqs.Add(new Tuple<Polygon, double, double, double, double>(p, eq.Item2, eq.Item3, eq.Item4, eq.Item5));
 							}

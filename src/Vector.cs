@@ -102,14 +102,14 @@ namespace JalleTia.Manifold.Model
             for (int i = vectors.Count - 1; i >= 1; i--) if (vectors[i].Equals(vectors[i - 1])) vectors.RemoveAt(i);
         }
 
-        internal bool SameDirection(Vector vector, bool opositeAlso)
+        internal bool SameDirection(Vector vector, bool oppositeAlso)
         {
             Vector thisNormalized = Normalized;
             // A near-zero vector counts as having the same direction as any vector.
             if (thisNormalized.IsZero) { return true; }
             Vector vectorNormalized = vector.Normalized;
             if (vectorNormalized.IsZero) { return true; }
-            return thisNormalized.Equals(vectorNormalized) || (opositeAlso && thisNormalized.Equals(-vectorNormalized));
+            return thisNormalized.Equals(vectorNormalized) || (oppositeAlso && thisNormalized.Equals(-vectorNormalized));
         }
 
         public static Vector operator -(Vector a, Vector b)
