@@ -365,10 +365,9 @@ namespace JalleTia.Manifold.Model
                     List<Line> lin1 = Line.RemoveLines(linesSplit[l1], linesSplit[l2], out overlap);
                     if (overlap)
                     {
-                        bool overlap2;
                         // Computed from the old pieces of l1 before l1 is replaced, so the
                         // subtraction is symmetric.
-                        linesSplit[l2] = Line.RemoveLines(linesSplit[l2], linesSplit[l1], out overlap2);
+                        linesSplit[l2] = Line.RemoveLines(linesSplit[l2], linesSplit[l1], out _);
                         linesSplit[l1] = lin1;
                     }
                 }

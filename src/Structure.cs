@@ -1,5 +1,3 @@
-using JalleTia.Manifold;
-using JalleTia.Manifold.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,7 +43,6 @@ namespace JalleTia.Manifold.Model
 		public static Structure FromPolygon(Polygon polygon, Vector size)
 		{
 			Structure s = new Structure();
-			s._polygons.Clear();
 			s._polygons.Add(polygon);
 			Polygon endPos = new Polygon();
 			foreach (var item in polygon._vs)
@@ -85,7 +82,7 @@ namespace JalleTia.Manifold.Model
 					{
 						// Faces are matched with ==, so each face gets one entry no matter how
 						// many faces of the other body it crosses.
-						var tup = newLinesPerPolygons.FirstOrDefault((tu) => { return tu.Item1 == orgPol; });
+						var tup = newLinesPerPolygons.FirstOrDefault(tu => tu.Item1 == orgPol);
 						if (tup == null)
 						{
 							newLinesPerPolygons.Add(new Tuple<Polygon, List<Line>>(orgPol, cols));
@@ -94,7 +91,7 @@ namespace JalleTia.Manifold.Model
 						{
 							tup.Item2.AddRange(cols);
 						}
-						tup = newLinesPerPolygons.FirstOrDefault((tu) => { return tu.Item1 == subPol; });
+						tup = newLinesPerPolygons.FirstOrDefault(tu => tu.Item1 == subPol);
 						if (tup == null)
 						{
 							// A copy, because the entry for orgPol holds cols itself and later
@@ -110,16 +107,16 @@ namespace JalleTia.Manifold.Model
 			}
 			// A cut that yields fewer than two pieces leaves the face whole, so such faces fall
 			// through to the unsplit branches below.
-			List<Tuple<Polygon, List<Polygon>>> newPolygonsPerPolygons = newLinesPerPolygons.Select((tu) => { return new Tuple<Polygon, List<Polygon>>(tu.Item1, tu.Item1.CutByLines(tu.Item2)); }).Where((tu) => { return tu.Item2.Count >= 2; }).ToList();
+			List<Tuple<Polygon, List<Polygon>>> newPolygonsPerPolygons = newLinesPerPolygons.Select(tu => new Tuple<Polygon, List<Polygon>>(tu.Item1, tu.Item1.CutByLines(tu.Item2))).Where(tu => tu.Item2.Count >= 2).ToList();
 
 			List<Polygon> newPolygons = new List<Polygon>();
 			// Own faces are kept only where they lie outside the subtracted body; faces of the
 			// subtracted body are kept only where they lie inside this one, where they close the
 			// hole.
-			newPolygons.AddRange(_polygons.Where((po) => { return !newPolygonsPerPolygons.Any((tu) => { return tu.Item1 == po; }) && CutAwayBy(po, subStructure); }));
-			newPolygons.AddRange(newPolygonsPerPolygons.Where((tu) => { return _polygons.Contains(tu.Item1); }).SelectMany<Tuple<Polygon, List<Polygon>>, Polygon>((np) => { return np.Item2; }).Where((po) => { return CutAwayBy(po, subStructure); }));
-			newPolygons.AddRange(subStructure._polygons.Where((po) => { return !newPolygonsPerPolygons.Any((tu) => { return tu.Item1 == po; }) && Contains(po); }));
-			newPolygons.AddRange(newPolygonsPerPolygons.Where((tu) => { return subStructure._polygons.Contains(tu.Item1); }).SelectMany<Tuple<Polygon, List<Polygon>>, Polygon>((np) => { return np.Item2; }).Where((po) => { return Contains(po); }));
+			newPolygons.AddRange(_polygons.Where(po => !newPolygonsPerPolygons.Any(tu => tu.Item1 == po) && CutAwayBy(po, subStructure)));
+			newPolygons.AddRange(newPolygonsPerPolygons.Where(tu => _polygons.Contains(tu.Item1)).SelectMany(np => np.Item2).Where(po => CutAwayBy(po, subStructure)));
+			newPolygons.AddRange(subStructure._polygons.Where(po => !newPolygonsPerPolygons.Any(tu => tu.Item1 == po) && Contains(po)));
+			newPolygons.AddRange(newPolygonsPerPolygons.Where(tu => subStructure._polygons.Contains(tu.Item1)).SelectMany(np => np.Item2).Where(po => Contains(po)));
 
 			return new Structure()
 			{
@@ -186,9 +183,9 @@ namespace JalleTia.Manifold.Model
 					coordinates.Add(new Tuple<Polygon, double>(p, c));
 			}
 			if (pos)
-				coordinates = coordinates.OrderByDescending((tu) => { return tu.Item2; }).ToList();
+				coordinates = coordinates.OrderByDescending(tu => tu.Item2).ToList();
 			else
-				coordinates = coordinates.OrderBy((tu) => { return tu.Item2; }).ToList();
+				coordinates = coordinates.OrderBy(tu => tu.Item2).ToList();
 
 			List<Tuple<Polygon, Line>> allLines = new List<Tuple<Polygon, Line>>();
 			for (int i = 0; i < coordinates.Count;)
@@ -212,7 +209,7 @@ namespace JalleTia.Manifold.Model
 				}
 				for (int j = i; j < endGroup; j++)
 				{
-					allLines.AddRange(coordinates[j].Item1.GetLines(false).Select((li) => { return new Tuple<Polygon, Line>(coordinates[j].Item1, li); }));
+					allLines.AddRange(coordinates[j].Item1.GetLines(false).Select(li => new Tuple<Polygon, Line>(coordinates[j].Item1, li)));
 				}
 				i = endGroup;
 			}
@@ -230,12 +227,12 @@ namespace JalleTia.Manifold.Model
 
 		public List<Line> GetCrossLines(int dir, double value)
 		{
-			return Line.Distinct(_polygons.SelectMany<Polygon, Line>((po) => { return po.GetCrossLines(dir, value); }).ToList(), true);
+			return Line.Distinct(_polygons.SelectMany(po => po.GetCrossLines(dir, value)).ToList(), true);
 		}
 
 		public List<Line> Get3DLines()
 		{
-			return Line.Relevant(_polygons.SelectMany<Polygon, Tuple<Polygon, Line>>((p) => { return p.GetLines(false).Select((li) => { return new Tuple<Polygon, Line>(p, li); }); }).ToList());
+			return Line.Relevant(_polygons.SelectMany(p => p.GetLines(false).Select(li => new Tuple<Polygon, Line>(p, li))).ToList());
 		}
 
 		internal Structure Copy()
@@ -274,7 +271,7 @@ namespace JalleTia.Manifold.Model
 						var removedLines1 = Line.RemoveLines(eq.Item1.GetLines(false), fus.Item1.GetLines(false), out bool sameFlat1);
 						if (sameFlat1)
 						{
-							var removedLines2 = Line.RemoveLines(fus.Item1.GetLines(false), eq.Item1.GetLines(false), out bool sameFlat2);
+							var removedLines2 = Line.RemoveLines(fus.Item1.GetLines(false), eq.Item1.GetLines(false), out _);
 							var polygons = Polygon.ToPolygons(removedLines1.Concat(removedLines2).ToList());
 							fusionEqs.RemoveAt(j);
 							foreach (var p in polygons)
@@ -289,7 +286,7 @@ namespace JalleTia.Manifold.Model
 				if (!added)
 					fusionEqs.Add(eq);
 			}
-			_polygons = fusionEqs.Select((p) => { return p.Item1; }).ToList();
+			_polygons = fusionEqs.Select(p => p.Item1).ToList();
 		}
 	}
 }
